@@ -741,6 +741,9 @@ namespace KoreanText
             ResultText = InitialString + hangulConvertingAdapter.GetCurrentString(key, CurrentKeyboardName).Replace("\0", "");
 
             OnHangulTextInputCompleted(sender, ResultText);
+
+            // Shift gives one upper-case Korean character, then the lower grid is back.
+            CheckKoreanLargeCharacter();
         }
 
         /// <summary>

@@ -86,9 +86,8 @@ namespace SeldaNex.Pages
                 }
             }
 
-            // lastOrientation is never assigned here, so this call always receives its default
-            // value.
             StaticMethods.ApplyOrientationAnimating(lastOrientation, e);
+            lastOrientation = e.Orientation;
         }
 
         void App_Application_DeactivatedReflactor(object sender)

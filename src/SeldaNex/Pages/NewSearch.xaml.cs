@@ -11,13 +11,6 @@ using System.Collections.Generic;
 using System.Linq;
 using SeldaNex.Library;
 using System.IO.IsolatedStorage;
-using SeldaNex.TypeVerb;
-using SeldaNex.TypeAdject;
-using SeldaNex.TypeSentence;
-using SeldaNex.ModelVerb;
-using SeldaNex.ModelAdject;
-using SeldaNex.Loanword;
-using SeldaNex.Korean_Counting;
 
 namespace SeldaNex.Pages
 {
