@@ -165,10 +165,10 @@ namespace WindowsPhone
                     if (textBox != null)
                         textBox.Text = rest ?? string.Empty;
                     break;
-                case "pick":
+                case "pick" when int.TryParse(rest, out var index):
                     var picker = Find<ListPicker>(name);
                     if (picker != null)
-                        picker.SelectedIndex = int.Parse(rest);
+                        picker.SelectedIndex = index;
                     break;
                 case "key":
                     foreach (var tag in line.Split(' ', StringSplitOptions.RemoveEmptyEntries).Skip(1))
@@ -184,8 +184,7 @@ namespace WindowsPhone
                     else
                         Close();
                     break;
-                case "rotate":
-                    var orientation = Enum.Parse<PageOrientation>(name);
+                case "rotate" when Enum.TryParse<PageOrientation>(name, out var orientation) && orientation != PageOrientation.None:
                     bool landscape = orientation.ToString().StartsWith("Landscape");
                     if (page.SupportedOrientations == SupportedPageOrientation.PortraitOrLandscape
                         || (page.SupportedOrientations == SupportedPageOrientation.Landscape) == landscape)
