@@ -346,15 +346,14 @@ namespace System.Windows.Controls
         }
     }
 
-    // Its child is unbounded in height; ViewportHeight is the viewer's own height.
+    // Its child is unbounded in height; ViewportHeight is the viewer's own height. Nothing is drawn,
+    // so scrolling moves nothing.
     public class ScrollViewer : ContentControl
     {
         public double ViewportHeight => ActualHeight;
-        public double VerticalOffset { get; private set; }
 
         public void ScrollToVerticalOffset(double offset)
         {
-            VerticalOffset = offset;
         }
 
         protected override Size MeasureOverride(Size available)

@@ -67,7 +67,7 @@ namespace System.Windows
         public VerticalAlignment VerticalAlignment { get; set; } = VerticalAlignment.Stretch;
         public double ActualWidth { get; private set; }
         public double ActualHeight { get; private set; }
-        public Size DesiredSize { get; private set; }
+        internal Size DesiredSize { get; private set; }
         public DependencyObject Parent => VisualParent;
         public ResourceDictionary Resources { get; set; } = new ResourceDictionary();
         public event RoutedEventHandler Loaded;

@@ -122,8 +122,6 @@ namespace WindowsPhone
             Print(page);
             while (!ended && Dispatcher.Current.TryDequeue(out var work))
                 Do(work);
-            if (!ended)
-                FrameworkElement.LayOut(Frame);
         }
 
         void Print(FrameworkElement element)
