@@ -22,7 +22,7 @@ namespace System.Windows
 
         public static Application Current { get; private set; }
         public UIElement RootVisual { get; set; }
-        public ResourceDictionary Resources { get; set; } = new ResourceDictionary();
+        public ResourceDictionary Resources { get; } = new ResourceDictionary();
         public List<object> ApplicationLifetimeObjects { get; } = new List<object>();
         public SilverlightHost Host { get; } = new SilverlightHost();
         public event EventHandler<ApplicationUnhandledExceptionEventArgs> UnhandledException;
@@ -89,7 +89,6 @@ namespace System.Windows
 
     public enum Visibility { Visible, Collapsed }
     public enum HorizontalAlignment { Left, Center, Right, Stretch }
-    public enum VerticalAlignment { Top, Center, Bottom, Stretch }
     public enum TextWrapping { NoWrap, Wrap }
     public enum GridUnitType { Auto, Pixel, Star }
 

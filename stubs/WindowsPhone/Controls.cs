@@ -16,7 +16,6 @@ namespace System.Windows.Controls
         public FontFamily FontFamily { get; set; }
         public double FontSize { get; set; } = 20;
         public Brush Foreground { get; set; }
-        public Brush Background { get; set; }
     }
 
     [ContentProperty("Content")]
@@ -29,15 +28,12 @@ namespace System.Windows.Controls
             get { return content; }
             set
             {
-                if (content is UIElement old)
-                    old.VisualParent = null;
+                Adopt(content, value);
                 content = value;
-                if (value is UIElement element)
-                    element.VisualParent = this;
             }
         }
 
-        internal override IEnumerable<FrameworkElement> VisualChildren => Content is FrameworkElement child ? new[] { child } : Enumerable.Empty<FrameworkElement>();
+        internal override IEnumerable<FrameworkElement> VisualChildren => Only(Content);
     }
 
     [ContentProperty("Content")]
@@ -50,13 +46,12 @@ namespace System.Windows.Controls
             get { return content; }
             set
             {
+                Adopt(content, value);
                 content = value;
-                if (value != null)
-                    value.VisualParent = this;
             }
         }
 
-        internal override IEnumerable<FrameworkElement> VisualChildren => Content is FrameworkElement child ? new[] { child } : Enumerable.Empty<FrameworkElement>();
+        internal override IEnumerable<FrameworkElement> VisualChildren => Only(Content);
     }
 
     [ContentProperty("Children")]
@@ -149,7 +144,7 @@ namespace System.Windows.Controls
                 if (lengths[i].GridUnitType == GridUnitType.Pixel)
                     sizes[i] = lengths[i].Value;
                 else
-                    sizes[i] = children.Where(c => Index(c, index, lengths.Count) == i && (int)c.GetValue(span) == 1).Select(wanted).DefaultIfEmpty(0).Max();
+                    sizes[i] = children.Where(c => (int)c.GetValue(index) == i && (int)c.GetValue(span) == 1).Select(wanted).DefaultIfEmpty(0).Max();
             }
             if (!double.IsInfinity(available))
                 Restar(sizes, lengths, available);
@@ -169,15 +164,10 @@ namespace System.Windows.Controls
             }
         }
 
-        static int Index(FrameworkElement child, DependencyProperty index, int count)
-        {
-            return Math.Min((int)child.GetValue(index), count - 1);
-        }
-
         // Where the cells a child spans start, and their total size.
         static (double Start, double Length) Span(double[] sizes, FrameworkElement child, DependencyProperty index, DependencyProperty span)
         {
-            int first = Index(child, index, sizes.Length);
+            int first = (int)child.GetValue(index);
             return (sizes.Take(first).Sum(), sizes.Skip(first).Take((int)child.GetValue(span)).Sum());
         }
     }
@@ -266,13 +256,12 @@ namespace System.Windows.Controls
             get { return child; }
             set
             {
+                Adopt(child, value);
                 child = value;
-                if (value != null)
-                    value.VisualParent = this;
             }
         }
 
-        internal override IEnumerable<FrameworkElement> VisualChildren => Child is FrameworkElement element ? new[] { element } : Enumerable.Empty<FrameworkElement>();
+        internal override IEnumerable<FrameworkElement> VisualChildren => Only(Child);
     }
 
     public class TextBlock : FrameworkElement

@@ -1,5 +1,5 @@
 // Stand-in for Silverlight's UIElement and FrameworkElement: names, resources, styles, events and a
-// plain layout (Width/Height when set, Margin outside, alignment within the slot) that gives
+// plain layout (Width/Height when set, Margin outside, horizontal alignment within the slot) that gives
 // ActualWidth, ActualHeight, TransformToVisual and SizeChanged.
 using System;
 using System.Collections.Generic;
@@ -18,7 +18,9 @@ namespace System.Windows
         public Visibility Visibility { get; set; }
         public bool IsHitTestVisible { get; set; } = true;
         public event EventHandler<MouseButtonEventArgs> MouseLeftButtonUp;
-        public event EventHandler<MouseEventArgs> MouseLeave;
+
+        // The console's touches never leave an element, so nothing is kept to raise.
+        public event EventHandler<MouseEventArgs> MouseLeave { add { } remove { } }
 
         public GeneralTransform TransformToVisual(UIElement visual)
         {
@@ -46,6 +48,15 @@ namespace System.Windows
             return new Point(x, y);
         }
 
+        // A child taken into this element, the old one let go.
+        internal void Adopt(object old, object child)
+        {
+            if (old is UIElement oldChild)
+                oldChild.VisualParent = null;
+            if (child is UIElement newChild)
+                newChild.VisualParent = this;
+        }
+
         internal void RaiseMouseLeftButtonUp()
         {
             MouseLeftButtonUp?.Invoke(this, new MouseButtonEventArgs());
@@ -64,12 +75,11 @@ namespace System.Windows
         public double Height { get; set; } = double.NaN;
         public Thickness Margin { get; set; }
         public HorizontalAlignment HorizontalAlignment { get; set; } = HorizontalAlignment.Stretch;
-        public VerticalAlignment VerticalAlignment { get; set; } = VerticalAlignment.Stretch;
         public double ActualWidth { get; private set; }
         public double ActualHeight { get; private set; }
         internal Size DesiredSize { get; private set; }
         public DependencyObject Parent => VisualParent;
-        public ResourceDictionary Resources { get; set; } = new ResourceDictionary();
+        public ResourceDictionary Resources { get; } = new ResourceDictionary();
         public event RoutedEventHandler Loaded;
         public event EventHandler<SizeChangedEventArgs> SizeChanged;
 
@@ -96,6 +106,11 @@ namespace System.Windows
 
         internal virtual IEnumerable<FrameworkElement> VisualChildren => Enumerable.Empty<FrameworkElement>();
 
+        internal static IEnumerable<FrameworkElement> Only(object child)
+        {
+            return child is FrameworkElement element ? new[] { element } : Enumerable.Empty<FrameworkElement>();
+        }
+
         internal void RaiseLoaded()
         {
             foreach (var child in VisualChildren.ToList())
@@ -105,8 +120,6 @@ namespace System.Windows
 
         internal static void LayOut(FrameworkElement root)
         {
-            if (root == null)
-                return;
             root.Measure(PhoneHost.Screen);
             root.Arrange(new Rect(0, 0, PhoneHost.Screen.Width, PhoneHost.Screen.Height));
             var changed = resized.ToList();
@@ -137,9 +150,7 @@ namespace System.Windows
             double width = !double.IsNaN(Width) ? Width
                 : HorizontalAlignment == HorizontalAlignment.Stretch ? roomWidth
                 : Math.Min(roomWidth, DesiredSize.Width - margin.Left - margin.Right);
-            double height = !double.IsNaN(Height) ? Height
-                : VerticalAlignment == VerticalAlignment.Stretch ? roomHeight
-                : Math.Min(roomHeight, DesiredSize.Height - margin.Top - margin.Bottom);
+            double height = !double.IsNaN(Height) ? Height : roomHeight;
             if (Visibility == Visibility.Collapsed)
                 width = height = 0;
             double x = slot.X + margin.Left, y = slot.Y + margin.Top;
@@ -147,10 +158,6 @@ namespace System.Windows
                 x += (roomWidth - width) / 2;
             else if (HorizontalAlignment == HorizontalAlignment.Right)
                 x += roomWidth - width;
-            if (VerticalAlignment == VerticalAlignment.Center)
-                y += (roomHeight - height) / 2;
-            else if (VerticalAlignment == VerticalAlignment.Bottom)
-                y += roomHeight - height;
             Offset = new Point(x, y);
             if (Visibility != Visibility.Collapsed)
                 ArrangeOverride(new Size(width, height));

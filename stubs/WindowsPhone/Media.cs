@@ -13,25 +13,19 @@ namespace System.Windows.Media
     {
     }
 
-    // A brush by colour name, as the XAML gives it.
+    // A brush by colour name, as the XAML gives it; nothing is drawn, so the colour is not kept.
     public class SolidColorBrush : Brush
     {
         public SolidColorBrush(string color)
         {
-            Color = color;
         }
-
-        public string Color { get; }
     }
 
     public class FontFamily
     {
         public FontFamily(string familyName)
         {
-            Source = familyName;
         }
-
-        public string Source { get; }
     }
 
     // An offset between two elements.
@@ -177,26 +171,10 @@ namespace System.Windows.Navigation
 {
     public class NavigationEventArgs : EventArgs
     {
-        internal NavigationEventArgs(Uri uri, object content)
-        {
-            Uri = uri;
-            Content = content;
-        }
-
-        public Uri Uri { get; }
-        public object Content { get; }
     }
 
     public class NavigationFailedEventArgs : EventArgs
     {
-        internal NavigationFailedEventArgs(Uri uri, Exception exception)
-        {
-            Uri = uri;
-            Exception = exception;
-        }
-
-        public Uri Uri { get; }
-        public Exception Exception { get; }
         public bool Handled { get; set; }
     }
 
@@ -223,9 +201,9 @@ namespace System.Windows.Navigation
             {
                 page = Create(source);
             }
-            catch (Exception exception)
+            catch (Exception)
             {
-                var args = new NavigationFailedEventArgs(source, exception);
+                var args = new NavigationFailedEventArgs();
                 frame.RaiseNavigationFailed(args);
                 if (!args.Handled)
                     throw;
@@ -254,7 +232,7 @@ namespace System.Windows.Navigation
         {
             CurrentSource = new Uri("/" + XamlReader.PathOf(uri), UriKind.Relative);
             frame.Content = page;
-            frame.RaiseNavigated(new NavigationEventArgs(uri, page));
+            frame.RaiseNavigated(new NavigationEventArgs());
             page.UpdateLayout();
             page.RaiseLoaded();
         }

@@ -81,7 +81,7 @@ namespace Microsoft.Phone.Controls
         int selectedIndex = -1;
 
         public List<object> Items { get; } = new List<object>();
-        public object SelectedItem => selectedIndex >= 0 && selectedIndex < Items.Count ? Items[selectedIndex] : null;
+        internal object SelectedItem => selectedIndex >= 0 && selectedIndex < Items.Count ? Items[selectedIndex] : null;
         public event SelectionChangedEventHandler SelectionChanged;
 
         // SelectionChanged is raised only when the index changes.

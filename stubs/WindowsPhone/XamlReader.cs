@@ -172,7 +172,7 @@ namespace WindowsPhone
                 if (enclosing[i] is FrameworkElement element && element.Resources.TryGetValue(key, out var found))
                     return found;
             }
-            return Application.Current != null && Application.Current.Resources.TryGetValue(key, out var resource) ? resource : Theme(key);
+            return Application.Current.Resources.TryGetValue(key, out var resource) ? resource : Theme(key);
         }
 
         // The phone's theme, as far as the XAML asks for it.

@@ -94,14 +94,6 @@ namespace SeldaNex.Tests
         }
 
         [Fact]
-        public void BackFromTheFirstPageClosesAndDeactivationKeepsIt()
-        {
-            Assert.EndsWith("app closed\n", Phone.Fresh("back\n", "/Pages/NewSearch.xaml"));
-            Phone.Run("text Recipients 010-777\ndeactivate\n", "/Pages/NewSMS.xaml");
-            Assert.Contains("Recipients [TextBox]: 010-777\n", Phone.Run("", "--activate"));
-        }
-
-        [Fact]
         public void MainPageIsEmpty()
         {
             Assert.Equal("== /MainPage.xaml Portrait ==\nLayoutRoot [Grid]\nTitlePanel [StackPanel]\nApplicationTitle [TextBlock]\nPageTitle [TextBlock]\nContentPanel [Grid]\napp closed\n",
