@@ -84,6 +84,7 @@ namespace KoreanText
             hangulConvertingAdapter = new HangulConvertingAdapter();
             SizeChanged += HanGul_QWERTY_SizeChanged;
             Loaded += Han_QWERTY_Loaded;
+            Unloaded += HanGul_QWERTY_Unloaded;
             MouseLeave += HanGul_QWERTY_MouseLeave;
         }
 
@@ -133,13 +134,14 @@ namespace KoreanText
             // The layout is applied again here because the styles used by SetHoverVisibility are
             // only read from Resources at this point.
             KeyboardStateShift(CurrentKeyboardName);
-            if (IsSoundOn)
+            if (beepInstance == null)
             {
                 try
                 {
-                    // The click sound is loaded only if sound is on when the control loads.
-                    // Turning sound on later does not load it.
-                    beep = SoundEffect.FromStream(TitleContainer.OpenStream("UserControls/Waves/Click.wav"));
+                    // The click sound is loaded once, whether or not sound is on, so turning sound
+                    // on later can play it.
+                    using (var stream = TitleContainer.OpenStream("UserControls/Waves/Click.wav"))
+                        beep = SoundEffect.FromStream(stream);
                     beepInstance = beep.CreateInstance();
                 }
                 catch (Exception ex)
@@ -150,13 +152,20 @@ namespace KoreanText
                 }
             }
 
-            if (IsVibrationOn)
+            if (vibrateController == null)
             {
-                // The vibration controller is taken only if vibration is on at load time.
+                // The vibration controller is taken whether or not vibration is on at load time.
                 vibrateController = VibrateController.Default;
             }
             // TouchEventHandler 저장
             Touch.FrameReported += new TouchFrameEventHandler(Touch_FrameReported);
+        }
+
+        // The static touch event lets go of the control when it leaves the screen; Loaded adds
+        // the handler again when it comes back.
+        void HanGul_QWERTY_Unloaded(object sender, RoutedEventArgs e)
+        {
+            Touch.FrameReported -= new TouchFrameEventHandler(Touch_FrameReported);
         }
 
 
@@ -364,7 +373,9 @@ namespace KoreanText
                                 // preview on every frame within the same key.
                                 if (FirstTouchedPair != item)
                                 {
-
+                                    // The key slid away from is no longer held.
+                                    if (FirstTouchedPair != null)
+                                        FirstTouchedPair.timestamp = -1;
                                     item.timestamp = e.Timestamp;
 
                                     FirstTouchedPair = item;
@@ -438,6 +449,8 @@ namespace KoreanText
 
                                 if (touchPoint.Action == TouchAction.Up)
                                 {
+                                    // The finger is lifted, so no key away from it is held any more.
+                                    item.timestamp = -1;
                                     e.SuspendMousePromotionUntilTouchUp();
                                 }
                             }

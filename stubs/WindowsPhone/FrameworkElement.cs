@@ -81,6 +81,7 @@ namespace System.Windows
         public DependencyObject Parent => VisualParent;
         public ResourceDictionary Resources { get; } = new ResourceDictionary();
         public event RoutedEventHandler Loaded;
+        public event RoutedEventHandler Unloaded;
         public event EventHandler<SizeChangedEventArgs> SizeChanged;
 
         public Style Style
@@ -111,11 +112,12 @@ namespace System.Windows
             return child is FrameworkElement element ? new[] { element } : Enumerable.Empty<FrameworkElement>();
         }
 
-        internal void RaiseLoaded()
+        // Loaded when a page is shown, Unloaded (loaded false) when it leaves the screen.
+        internal void RaiseLoaded(bool loaded = true)
         {
             foreach (var child in VisualChildren.ToList())
-                child.RaiseLoaded();
-            Loaded?.Invoke(this, new RoutedEventArgs());
+                child.RaiseLoaded(loaded);
+            (loaded ? Loaded : Unloaded)?.Invoke(this, new RoutedEventArgs());
         }
 
         internal static void LayOut(FrameworkElement root)

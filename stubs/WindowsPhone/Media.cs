@@ -231,6 +231,7 @@ namespace System.Windows.Navigation
         void Show(Uri uri, PhoneApplicationPage page)
         {
             CurrentSource = new Uri("/" + XamlReader.PathOf(uri), UriKind.Relative);
+            (frame.Content as PhoneApplicationPage)?.RaiseLoaded(false);
             frame.Content = page;
             frame.RaiseNavigated(new NavigationEventArgs());
             page.UpdateLayout();

@@ -54,6 +54,13 @@ namespace SeldaNex.Tests
         }
 
         [Fact]
+        public void MailSendsNoPlaceholder()
+        {
+            var output = Phone.Fresh("tap AddRecipients\nchoose a@b.kr\ntap Send\nok\n", "/Pages/NewMail.xaml");
+            Assert.Contains("[OK/Cancel] -> OK\nEmailComposeTask To: a@b.kr | Cc:  | Subject:  | Body: \n", output);
+        }
+
+        [Fact]
         public void MailWithoutRecipientIsNotSent()
         {
             var output = Phone.Fresh("tap Send\n", "/Pages/NewMail.xaml");
@@ -91,6 +98,31 @@ namespace SeldaNex.Tests
             Assert.Contains("Recipients [TextBox]: 010-777\nAddRecipients [Button]: +\nContent [TextBlock]: 아\n", output);
             Assert.EndsWith("app closed\n", output);
             Assert.Null(IsolatedStorageSettings.ApplicationSettings["PageSavedData"]);
+        }
+
+        [Fact]
+        public void ReturnedSearchKeepsItsKeyword()
+        {
+            Phone.Fresh("tap Keyword\npick KeyboardPicker 0\nkey ㅇ § ㅏ ㄴ\ntap CompleteButton\ndeactivate\n", "/Pages/NewSearch.xaml");
+            Assert.Contains("SearchTask SearchQuery: 한\n", Phone.Run("tap BingSearch\n", "--activate"));
+        }
+
+        // The phone kept no drafts (Closing stores none), as when the app was left on the main menu.
+        static string ActivateWithoutDrafts(string before, string page, string input)
+        {
+            Phone.Fresh(before + "deactivate\n", page);
+            IsolatedStorageSettings.ApplicationSettings["PageSavedData"] = null;
+            IsolatedStorageSettings.ApplicationSettings.Save();
+            return Phone.Run(input, "--activate");
+        }
+
+        [Fact]
+        public void PagesLeftWithoutDraftsCloseCleanly()
+        {
+            var output = ActivateWithoutDrafts("tap Subject\n", "/Pages/NewMail.xaml", "tap CompleteButton\nback\n");
+            Assert.Contains("== /Pages/NewMail.xaml Portrait ==", output);
+            Assert.EndsWith("app closed\n", output);
+            Assert.EndsWith("app closed\n", ActivateWithoutDrafts("", "/Pages/NewSearch.xaml", "back\n"));
         }
 
         [Fact]

@@ -44,6 +44,7 @@ namespace SeldaNex.Tests
         [InlineData("ㅡㅣ", "ㅢ")]
         [InlineData("ㄱㅅ", "ㄳ")]            // two consonants join with no vowel
         [InlineData("ㅎㅏa", "하a")]          // anything else ends the syllable
+        [InlineData("ㄱaㅏㄴㄷ", "ㄱaㅏㄴㄷ")]  // and the next jamo starts a new one
         public void StateMachineComposes(string jamo, string expected)
         {
             Assert.Equal(expected, Compose(jamo));
@@ -69,6 +70,8 @@ namespace SeldaNex.Tests
         [InlineData("ㅇ ㅏ space delete delete", "ㅇ")]
         [InlineData("ㅇ ㅏ space delete ㄴ", "아ㄴ")]
         [InlineData("ㅇ ㅏ enter ㄴ", "아\nㄴ")]
+        [InlineData("delete", "")]               // nothing to delete
+        [InlineData("space delete delete", "")]
         public void EasyHangulRules(string keys, string expected)
         {
             Assert.Equal(expected, Type(KeyboardName.KOR_EASYHANGUL, keys.Split(' ')));

@@ -213,8 +213,9 @@ namespace KoreanText.HangulKeypad
             if (characterTpye == CharacterType.NotHangul)
             {
                 // Any non-Hangul character finishes the current syllable and is then appended as
-                // it is.
+                // it is; the next jamo starts a new syllable.
                 NewCharacter(ch);
+                state = 0;
                 return;
             }
 

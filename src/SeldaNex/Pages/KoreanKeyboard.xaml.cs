@@ -166,8 +166,8 @@ namespace SeldaNex.Pages
             InputManager.Instance.StringBuffer = input;
 
             // Clears the saved input so the next time the keyboard opens it starts from the new
-            // buffer instead of the old text.
-            if (App.PageSavedData.ContainsKey(App.CurrentPage.Keyboard))
+            // buffer instead of the old text. There is none while no page has saved a draft.
+            if (App.PageSavedData != null && App.PageSavedData.ContainsKey(App.CurrentPage.Keyboard))
                 App.PageSavedData[App.CurrentPage.Keyboard] = null;
 
             // The handler is removed, so a page that has been closed no longer answers

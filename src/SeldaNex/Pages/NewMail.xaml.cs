@@ -192,6 +192,14 @@ namespace SeldaNex.Pages
                 return;
             }
 
+            // Placeholders still shown are cleared, so they are neither sent nor taken for a subject.
+            if (CC.Text == "참조")
+                CC.Text = "";
+            if (Subject.Text == "제목")
+                Subject.Text = "";
+            if (Content.Text == "내용")
+                Content.Text = "";
+
             // An empty subject only needs confirmation; any answer other than OK cancels the send.
             if (string.IsNullOrEmpty(Subject.Text))
             {
@@ -218,9 +226,10 @@ namespace SeldaNex.Pages
 
         private void PhoneApplicationPage_BackKeyPress(object sender, System.ComponentModel.CancelEventArgs e)
         {
-            // Discards the Mail draft so leaving with Back starts the next visit empty; this
-            // assumes PageSavedData is not null at this point.
-            SeldaNex.App.PageSavedData[SeldaNex.App.CurrentPage.Mail] = null;
+            // Discards the Mail draft so leaving with Back starts the next visit empty; there is
+            // none while no page has saved a draft.
+            if (SeldaNex.App.PageSavedData != null)
+                SeldaNex.App.PageSavedData[SeldaNex.App.CurrentPage.Mail] = null;
             // A new delegate for the same instance method still removes the earlier subscription,
             // since delegates compare by target and method.
             SeldaNex.App.Application_DeactivatedReflactor -= new Application_DeactivatedEventHandler(App_Application_DeactivatedReflactor);

@@ -136,8 +136,9 @@ namespace SeldaNex.Pages
         private void PhoneApplicationPage_BackKeyPress(object sender, System.ComponentModel.CancelEventArgs e)
         {
             // Dropping the saved slot keeps the old keyword from coming back the next time the
-            // page opens.
-            App.PageSavedData[App.CurrentPage.Search] = null;
+            // page opens; there is none while no page has saved a draft.
+            if (App.PageSavedData != null)
+                App.PageSavedData[App.CurrentPage.Search] = null;
             // 백 버튼을 눌러 페이지가 삭제되었을 때 실행됨.
             App.Application_DeactivatedReflactor -= new Application_DeactivatedEventHandler(App_Application_DeactivatedReflactor);
         }
@@ -147,10 +148,9 @@ namespace SeldaNex.Pages
             Microsoft.Phone.Tasks.SearchTask searcher = new Microsoft.Phone.Tasks.SearchTask();
 
             // 검색어가 비어있는지 검사
-            if (String.IsNullOrEmpty(Keyword.Text) || String.IsNullOrEmpty(InputManager.Instance.StringBuffer.ToString()))
+            if (String.IsNullOrEmpty(Keyword.Text) || Keyword.Text == "검색어")
             {
-                // Both the shown text and the shared buffer must be non-empty; an empty buffer
-                // blocks the search even when the box shows text.
+                // An empty keyword, or the placeholder that stands for one, blocks the search.
                 MessageBox.Show("검색어가 비었습니다.", "경고", MessageBoxButton.OK);
                 return;
             }
@@ -165,7 +165,7 @@ namespace SeldaNex.Pages
             Microsoft.Phone.Tasks.WebBrowserTask searcher = new Microsoft.Phone.Tasks.WebBrowserTask();
 
             // 검색어가 비어있는지 검사
-            if (String.IsNullOrEmpty(Keyword.Text) || String.IsNullOrEmpty(InputManager.Instance.StringBuffer.ToString()))
+            if (String.IsNullOrEmpty(Keyword.Text) || Keyword.Text == "검색어")
             {
                 MessageBox.Show("검색어가 비었습니다.", "경고", MessageBoxButton.OK);
                 return;
@@ -189,7 +189,7 @@ namespace SeldaNex.Pages
             Microsoft.Phone.Tasks.WebBrowserTask searcher = new Microsoft.Phone.Tasks.WebBrowserTask();
 
             // 검색어가 비어있는지 검사
-            if (String.IsNullOrEmpty(Keyword.Text) || String.IsNullOrEmpty(InputManager.Instance.StringBuffer.ToString()))
+            if (String.IsNullOrEmpty(Keyword.Text) || Keyword.Text == "검색어")
             {
                 MessageBox.Show("검색어가 비었습니다.", "경고", MessageBoxButton.OK);
                 return;

@@ -33,7 +33,7 @@ namespace MergedKorean.UserControls.HangulKeypad
         /// The last composed result. Branches that change nothing, such as delete on an empty
         /// buffer, return this earlier value unchanged.
         /// </summary>
-        string resultText;
+        string resultText = string.Empty;
         /// <summary>
         /// The raw jamo and control sequence, one char per key result. It may hold U+0000 and
         /// U+FF1A as helper chars, which the keypad rules read back.
@@ -71,8 +71,9 @@ namespace MergedKorean.UserControls.HangulKeypad
             {
                 if (seperatedStringSet.Length > 0)
                 {
-                    // A buffer that ends in U+0000 loses two chars. Any other ending loses one.
-                    if (seperatedStringSet[seperatedStringSet.Length - 1] == 0)
+                    // A buffer that ends in U+0000 after another char loses two chars. Any other
+                    // ending loses one.
+                    if (seperatedStringSet[seperatedStringSet.Length - 1] == 0 && seperatedStringSet.Length > 1)
                     {
                         seperatedStringSet = seperatedStringSet.Remove(seperatedStringSet.Length - 2, 2);
                     }
