@@ -52,22 +52,20 @@ namespace MergedKorean.UserControls.HangulKeypad
         /// </summary>
         public string GetCurrentString(string text, KeyboardName keyboardName)
         {
-            string sourceText = text;
             // The machine starts empty each time, because every branch replays the whole buffer
             // from the start and does not feed only the new key.
             sm = new HangulStateMachine();
-            if (sourceText == "enter")
+            if (text == "enter")
             {
                 // The newline becomes part of the buffer, so later replays compose across it.
                 seperatedStringSet += "\n";
                 for (int index = 0; index < seperatedStringSet.Length; index++)
                 {
-                    sm.Add(Convert.ToUInt16(Convert.ToChar(seperatedStringSet[index])));
+                    sm.Add(Convert.ToUInt16(seperatedStringSet[index]));
                 }
-                sourceText = string.Empty;
                 resultText = sm.GetCurrentString();
             }
-            else if (sourceText == "delete")
+            else if (text == "delete")
             {
                 if (seperatedStringSet.Length > 0)
                 {
@@ -85,25 +83,23 @@ namespace MergedKorean.UserControls.HangulKeypad
                     // leaves resultText as it was.
                     for (int index = 0; index < seperatedStringSet.Length; index++)
                     {
-                        sm.Add(Convert.ToUInt16(Convert.ToChar(seperatedStringSet[index])));
+                        sm.Add(Convert.ToUInt16(seperatedStringSet[index]));
                     }
-                    sourceText = string.Empty;
                     resultText = sm.GetCurrentString();
                 }
             }
-            else if (sourceText == "space")
+            else if (text == "space")
             {
                 // A U+0000 goes in before the space. It is fed to the machine like any other char,
                 // and the final Replace removes it from the returned text.
                 seperatedStringSet += "\0 ";
                 for (int index = 0; index < seperatedStringSet.Length; index++)
                 {
-                    sm.Add(Convert.ToUInt16(Convert.ToChar(seperatedStringSet[index])));
+                    sm.Add(Convert.ToUInt16(seperatedStringSet[index]));
                 }
-                sourceText = string.Empty;
                 resultText = sm.GetCurrentString();
             }
-            else if (sourceText == "§" && keyboardName == KeyboardName.KOR_EASYHANGUL)
+            else if (text == "§" && keyboardName == KeyboardName.KOR_EASYHANGUL)
             {
                 if (seperatedStringSet.Length > 0)
                 {
@@ -216,13 +212,12 @@ namespace MergedKorean.UserControls.HangulKeypad
                     // key is ignored and the earlier result is returned.
                     for (int index = 0; index < seperatedStringSet.Length; index++)
                     {
-                        sm.Add(Convert.ToUInt16(Convert.ToChar(seperatedStringSet[index])));
+                        sm.Add(Convert.ToUInt16(seperatedStringSet[index]));
                     }
-                    sourceText = string.Empty;
                     resultText = sm.GetCurrentString();
                 }
             }
-            else if (sourceText == "¤" && keyboardName == KeyboardName.KOR_EASYHANGUL)
+            else if (text == "¤" && keyboardName == KeyboardName.KOR_EASYHANGUL)
             {
                 if (seperatedStringSet.Length > 0)
                 {
@@ -281,12 +276,11 @@ namespace MergedKorean.UserControls.HangulKeypad
                 // machine result.
                 for (int index = 0; index < seperatedStringSet.Length; index++)
                 {
-                    sm.Add(Convert.ToUInt16(Convert.ToChar(seperatedStringSet[index])));
+                    sm.Add(Convert.ToUInt16(seperatedStringSet[index]));
                 }
-                sourceText = string.Empty;
                 resultText = sm.GetCurrentString();
             }
-            else if (sourceText == "ㅏ" && keyboardName == KeyboardName.KOR_EASYHANGUL) // ㅏ -> ㅓ, ㅜ -> ㅝ
+            else if (text == "ㅏ" && keyboardName == KeyboardName.KOR_EASYHANGUL) // ㅏ -> ㅓ, ㅜ -> ㅝ
             {
                 // A second ㅏ press turns ㅏ into ㅓ, and ㅏ after ㅜ makes ㅝ.
                 if (seperatedStringSet.Length > 0 && seperatedStringSet[seperatedStringSet.Length - 1] == 12623)
@@ -309,12 +303,11 @@ namespace MergedKorean.UserControls.HangulKeypad
                 }
                 for (int index = 0; index < seperatedStringSet.Length; index++)
                 {
-                    sm.Add(Convert.ToUInt16(Convert.ToChar(seperatedStringSet[index])));
+                    sm.Add(Convert.ToUInt16(seperatedStringSet[index]));
                 }
-                sourceText = string.Empty;
                 resultText = sm.GetCurrentString();
             }
-            else if (sourceText == "ㅗ" && keyboardName == KeyboardName.KOR_EASYHANGUL) // ㅗ -> ㅜ
+            else if (text == "ㅗ" && keyboardName == KeyboardName.KOR_EASYHANGUL) // ㅗ -> ㅜ
             {
                 // A second ㅗ press turns ㅗ into ㅜ. In all other cases ㅗ is appended.
                 if (seperatedStringSet.Length > 0 && seperatedStringSet[seperatedStringSet.Length - 1] == 12631)
@@ -328,12 +321,11 @@ namespace MergedKorean.UserControls.HangulKeypad
                 }
                 for (int index = 0; index < seperatedStringSet.Length; index++)
                 {
-                    sm.Add(Convert.ToUInt16(Convert.ToChar(seperatedStringSet[index])));
+                    sm.Add(Convert.ToUInt16(seperatedStringSet[index]));
                 }
-                sourceText = string.Empty;
                 resultText = sm.GetCurrentString();
             }
-            else if (sourceText == "ㅣ" && seperatedStringSet.Length > 1 && seperatedStringSet[seperatedStringSet.Length - 2] == 12631 && seperatedStringSet[seperatedStringSet.Length - 1] == 12623 && keyboardName == KeyboardName.KOR_EASYHANGUL)
+            else if (text == "ㅣ" && seperatedStringSet.Length > 1 && seperatedStringSet[seperatedStringSet.Length - 2] == 12631 && seperatedStringSet[seperatedStringSet.Length - 1] == 12623 && keyboardName == KeyboardName.KOR_EASYHANGUL)
             {
                 // Both vowels are replaced by the single compound, so the buffer gets one char
                 // shorter.
@@ -341,78 +333,71 @@ namespace MergedKorean.UserControls.HangulKeypad
                 seperatedStringSet += 'ㅙ';
                 for (int index = 0; index < seperatedStringSet.Length; index++)
                 {
-                    sm.Add(Convert.ToUInt16(Convert.ToChar(seperatedStringSet[index])));
+                    sm.Add(Convert.ToUInt16(seperatedStringSet[index]));
                 }
-                sourceText = string.Empty;
                 resultText = sm.GetCurrentString();
             }
-            else if (sourceText == "ㅣ" && seperatedStringSet.Length > 1 && seperatedStringSet[seperatedStringSet.Length - 2] == 12636 && seperatedStringSet[seperatedStringSet.Length - 1] == 12627 && keyboardName == KeyboardName.KOR_EASYHANGUL)
+            else if (text == "ㅣ" && seperatedStringSet.Length > 1 && seperatedStringSet[seperatedStringSet.Length - 2] == 12636 && seperatedStringSet[seperatedStringSet.Length - 1] == 12627 && keyboardName == KeyboardName.KOR_EASYHANGUL)
             {
                 seperatedStringSet = seperatedStringSet.Remove(seperatedStringSet.Length - 2, 2);
                 seperatedStringSet += 'ㅞ';
                 for (int index = 0; index < seperatedStringSet.Length; index++)
                 {
-                    sm.Add(Convert.ToUInt16(Convert.ToChar(seperatedStringSet[index])));
+                    sm.Add(Convert.ToUInt16(seperatedStringSet[index]));
                 }
-                sourceText = string.Empty;
                 resultText = sm.GetCurrentString();
             }
-            else if (sourceText == "ㅣ" && seperatedStringSet.Length > 0 && seperatedStringSet[seperatedStringSet.Length - 1] == 12637 && keyboardName == KeyboardName.KOR_EASYHANGUL)
+            else if (text == "ㅣ" && seperatedStringSet.Length > 0 && seperatedStringSet[seperatedStringSet.Length - 1] == 12637 && keyboardName == KeyboardName.KOR_EASYHANGUL)
             {
                 seperatedStringSet = seperatedStringSet.Remove(seperatedStringSet.Length - 1, 1);
                 seperatedStringSet += 'ㅞ';
                 for (int index = 0; index < seperatedStringSet.Length; index++)
                 {
-                    sm.Add(Convert.ToUInt16(Convert.ToChar(seperatedStringSet[index])));
+                    sm.Add(Convert.ToUInt16(seperatedStringSet[index]));
                 }
-                sourceText = string.Empty;
                 resultText = sm.GetCurrentString();
             }
-            else if (sourceText == "ㅣ" && seperatedStringSet.Length > 0 && seperatedStringSet[seperatedStringSet.Length - 1] == 12623 && keyboardName == KeyboardName.KOR_EASYHANGUL) //ㅏ -> ㅐ
+            else if (text == "ㅣ" && seperatedStringSet.Length > 0 && seperatedStringSet[seperatedStringSet.Length - 1] == 12623 && keyboardName == KeyboardName.KOR_EASYHANGUL) //ㅏ -> ㅐ
             {
                 seperatedStringSet = seperatedStringSet.Remove(seperatedStringSet.Length - 1, 1);
                 seperatedStringSet += 'ㅐ';
                 for (int index = 0; index < seperatedStringSet.Length; index++)
                 {
-                    sm.Add(Convert.ToUInt16(Convert.ToChar(seperatedStringSet[index])));
+                    sm.Add(Convert.ToUInt16(seperatedStringSet[index]));
                 }
-                sourceText = string.Empty;
                 resultText = sm.GetCurrentString();
             }
-            else if (sourceText == "ㅣ" && seperatedStringSet.Length > 0 && seperatedStringSet[seperatedStringSet.Length - 1] == 12627 && keyboardName == KeyboardName.KOR_EASYHANGUL) //ㅓ -> ㅔ
+            else if (text == "ㅣ" && seperatedStringSet.Length > 0 && seperatedStringSet[seperatedStringSet.Length - 1] == 12627 && keyboardName == KeyboardName.KOR_EASYHANGUL) //ㅓ -> ㅔ
             {
                 seperatedStringSet = seperatedStringSet.Remove(seperatedStringSet.Length - 1, 1);
                 seperatedStringSet += 'ㅔ';
                 for (int index = 0; index < seperatedStringSet.Length; index++)
                 {
-                    sm.Add(Convert.ToUInt16(Convert.ToChar(seperatedStringSet[index])));
+                    sm.Add(Convert.ToUInt16(seperatedStringSet[index]));
                 }
-                sourceText = string.Empty;
                 resultText = sm.GetCurrentString();
             }
-            else if (sourceText == "ㅣ" && seperatedStringSet.Length > 0 && seperatedStringSet[seperatedStringSet.Length - 1] == 12625 && keyboardName == KeyboardName.KOR_EASYHANGUL) //ㅑ -> ㅒ
+            else if (text == "ㅣ" && seperatedStringSet.Length > 0 && seperatedStringSet[seperatedStringSet.Length - 1] == 12625 && keyboardName == KeyboardName.KOR_EASYHANGUL) //ㅑ -> ㅒ
             {
                 seperatedStringSet = seperatedStringSet.Remove(seperatedStringSet.Length - 1, 1);
                 seperatedStringSet += 'ㅒ';
                 for (int index = 0; index < seperatedStringSet.Length; index++)
                 {
-                    sm.Add(Convert.ToUInt16(Convert.ToChar(seperatedStringSet[index])));
+                    sm.Add(Convert.ToUInt16(seperatedStringSet[index]));
                 }
-                sourceText = string.Empty;
                 resultText = sm.GetCurrentString();
             }
-            else if (sourceText == "ㅣ" && seperatedStringSet.Length > 0 && seperatedStringSet[seperatedStringSet.Length - 1] == 12629 && keyboardName == KeyboardName.KOR_EASYHANGUL) //ㅕ -> ㅖ
+            else if (text == "ㅣ" && seperatedStringSet.Length > 0 && seperatedStringSet[seperatedStringSet.Length - 1] == 12629 && keyboardName == KeyboardName.KOR_EASYHANGUL) //ㅕ -> ㅖ
             {
                 seperatedStringSet = seperatedStringSet.Remove(seperatedStringSet.Length - 1, 1);
                 seperatedStringSet += 'ㅖ';
                 for (int index = 0; index < seperatedStringSet.Length; index++)
                 {
-                    sm.Add(Convert.ToUInt16(Convert.ToChar(seperatedStringSet[index])));
+                    sm.Add(Convert.ToUInt16(seperatedStringSet[index]));
                 }
-                sourceText = string.Empty;
                 resultText = sm.GetCurrentString();
             }
-            else if (sourceText == "ㆍ" && keyboardName == KeyboardName.KOR_CHUNJIIN)
+            else if (text == "ㆍ" && keyboardName == KeyboardName.KOR_CHUNJIIN)
             {
                 // The length test must come first, because the checks below read the last char.
                 if (seperatedStringSet.Length == 0)
@@ -464,12 +449,11 @@ namespace MergedKorean.UserControls.HangulKeypad
                 }
                 for (int index = 0; index < seperatedStringSet.Length; index++)
                 {
-                    sm.Add(Convert.ToUInt16(Convert.ToChar(seperatedStringSet[index])));
+                    sm.Add(Convert.ToUInt16(seperatedStringSet[index]));
                 }
-                sourceText = string.Empty;
                 resultText = sm.GetCurrentString();
             }
-            else if (sourceText == "ㅣ" && keyboardName == KeyboardName.KOR_CHUNJIIN) //쌍모음
+            else if (text == "ㅣ" && keyboardName == KeyboardName.KOR_CHUNJIIN) //쌍모음
             {
                 // An empty buffer is tested first, so every else-if below can index the last char.
                 if (seperatedStringSet.Length == 0)
@@ -542,13 +526,12 @@ namespace MergedKorean.UserControls.HangulKeypad
                 }
                 for (int index = 0; index < seperatedStringSet.Length; index++)
                 {
-                    sm.Add(Convert.ToUInt16(Convert.ToChar(seperatedStringSet[index])));
+                    sm.Add(Convert.ToUInt16(seperatedStringSet[index]));
                 }
-                sourceText = string.Empty;
                 resultText = sm.GetCurrentString();
             }
 
-            else if (sourceText == "ㅡ" && keyboardName == KeyboardName.KOR_CHUNJIIN) //쌍모음
+            else if (text == "ㅡ" && keyboardName == KeyboardName.KOR_CHUNJIIN) //쌍모음
             {
                 if (seperatedStringSet.Length == 0)
                 {
@@ -570,12 +553,11 @@ namespace MergedKorean.UserControls.HangulKeypad
                 }
                 for (int index = 0; index < seperatedStringSet.Length; index++)
                 {
-                    sm.Add(Convert.ToUInt16(Convert.ToChar(seperatedStringSet[index])));
+                    sm.Add(Convert.ToUInt16(seperatedStringSet[index]));
                 }
-                sourceText = string.Empty;
                 resultText = sm.GetCurrentString();
             }
-            else if (sourceText == "ㄱ" && keyboardName == KeyboardName.KOR_CHUNJIIN) //쌍자음
+            else if (text == "ㄱ" && keyboardName == KeyboardName.KOR_CHUNJIIN) //쌍자음
             {
                 if (seperatedStringSet.Length == 0)
                 {
@@ -597,13 +579,12 @@ namespace MergedKorean.UserControls.HangulKeypad
                 }
                 for (int index = 0; index < seperatedStringSet.Length; index++)
                 {
-                    sm.Add(Convert.ToUInt16(Convert.ToChar(seperatedStringSet[index])));
+                    sm.Add(Convert.ToUInt16(seperatedStringSet[index]));
                 }
-                sourceText = string.Empty;
                 resultText = sm.GetCurrentString();
             }
 
-            else if (sourceText == "ㄴ" && keyboardName == KeyboardName.KOR_CHUNJIIN) //쌍자음
+            else if (text == "ㄴ" && keyboardName == KeyboardName.KOR_CHUNJIIN) //쌍자음
             {
                 if (seperatedStringSet.Length == 0)
                 {
@@ -620,13 +601,12 @@ namespace MergedKorean.UserControls.HangulKeypad
                 }
                 for (int index = 0; index < seperatedStringSet.Length; index++)
                 {
-                    sm.Add(Convert.ToUInt16(Convert.ToChar(seperatedStringSet[index])));
+                    sm.Add(Convert.ToUInt16(seperatedStringSet[index]));
                 }
-                sourceText = string.Empty;
                 resultText = sm.GetCurrentString();
             }
 
-            else if (sourceText == "ㄷ" && keyboardName == KeyboardName.KOR_CHUNJIIN) //쌍자음
+            else if (text == "ㄷ" && keyboardName == KeyboardName.KOR_CHUNJIIN) //쌍자음
             {
                 if (seperatedStringSet.Length == 0)
                 {
@@ -648,13 +628,12 @@ namespace MergedKorean.UserControls.HangulKeypad
                 }
                 for (int index = 0; index < seperatedStringSet.Length; index++)
                 {
-                    sm.Add(Convert.ToUInt16(Convert.ToChar(seperatedStringSet[index])));
+                    sm.Add(Convert.ToUInt16(seperatedStringSet[index]));
                 }
-                sourceText = string.Empty;
                 resultText = sm.GetCurrentString();
             }
 
-            else if (sourceText == "ㅂ" && keyboardName == KeyboardName.KOR_CHUNJIIN) //쌍자음
+            else if (text == "ㅂ" && keyboardName == KeyboardName.KOR_CHUNJIIN) //쌍자음
             {
                 if (seperatedStringSet.Length == 0)
                 {
@@ -676,14 +655,13 @@ namespace MergedKorean.UserControls.HangulKeypad
                 }
                 for (int index = 0; index < seperatedStringSet.Length; index++)
                 {
-                    sm.Add(Convert.ToUInt16(Convert.ToChar(seperatedStringSet[index])));
+                    sm.Add(Convert.ToUInt16(seperatedStringSet[index]));
                 }
-                sourceText = string.Empty;
                 resultText = sm.GetCurrentString();
             }
 
 
-            else if (sourceText == "ㅅ" && keyboardName == KeyboardName.KOR_CHUNJIIN) //쌍자음
+            else if (text == "ㅅ" && keyboardName == KeyboardName.KOR_CHUNJIIN) //쌍자음
             {
                 if (seperatedStringSet.Length == 0)
                 {
@@ -705,13 +683,12 @@ namespace MergedKorean.UserControls.HangulKeypad
                 }
                 for (int index = 0; index < seperatedStringSet.Length; index++)
                 {
-                    sm.Add(Convert.ToUInt16(Convert.ToChar(seperatedStringSet[index])));
+                    sm.Add(Convert.ToUInt16(seperatedStringSet[index]));
                 }
-                sourceText = string.Empty;
                 resultText = sm.GetCurrentString();
             }
 
-            else if (sourceText == "ㅈ" && keyboardName == KeyboardName.KOR_CHUNJIIN) //쌍자음
+            else if (text == "ㅈ" && keyboardName == KeyboardName.KOR_CHUNJIIN) //쌍자음
             {
 
                 if (seperatedStringSet.Length == 0)
@@ -734,13 +711,12 @@ namespace MergedKorean.UserControls.HangulKeypad
                 }
                 for (int index = 0; index < seperatedStringSet.Length; index++)
                 {
-                    sm.Add(Convert.ToUInt16(Convert.ToChar(seperatedStringSet[index])));
+                    sm.Add(Convert.ToUInt16(seperatedStringSet[index]));
                 }
-                sourceText = string.Empty;
                 resultText = sm.GetCurrentString();
             }
 
-            else if (sourceText == "ㅇ" && keyboardName == KeyboardName.KOR_CHUNJIIN) //쌍자음
+            else if (text == "ㅇ" && keyboardName == KeyboardName.KOR_CHUNJIIN) //쌍자음
             {
 
                 if (seperatedStringSet.Length == 0)
@@ -758,23 +734,21 @@ namespace MergedKorean.UserControls.HangulKeypad
                 }
                 for (int index = 0; index < seperatedStringSet.Length; index++)
                 {
-                    sm.Add(Convert.ToUInt16(Convert.ToChar(seperatedStringSet[index])));
+                    sm.Add(Convert.ToUInt16(seperatedStringSet[index]));
 
                 }
 
 
-                sourceText = string.Empty;
                 resultText = sm.GetCurrentString();
             }
 
             else
             {
-                seperatedStringSet += sourceText;
+                seperatedStringSet += text;
                 foreach (char unicode_Int in seperatedStringSet)
                 {
-                    sm.Add(Convert.ToUInt16(Convert.ToChar(unicode_Int)));
+                    sm.Add(Convert.ToUInt16(unicode_Int));
                 }
-                sourceText = string.Empty;
                 resultText = sm.GetCurrentString();
             }
             // U+0000 helper chars are fed to the machine, but they are never shown in the returned
