@@ -111,11 +111,8 @@ namespace KoreanText
                 this.KeyControl_TouchMouseUp(FirstTouchedPair.frameworkElement, FirstTouchedPair.frameworkElement.Tag as string);
                 FirstTouchedPair = null;
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-              
-                    string StackTrace = ex.StackTrace;
-               
             }
             // Highlights are cleared whether or not the commit above succeeded.
             foreach (var item in PairedList)
@@ -144,11 +141,8 @@ namespace KoreanText
                         beep = SoundEffect.FromStream(stream);
                     beepInstance = beep.CreateInstance();
                 }
-                catch (Exception ex)
+                catch (Exception)
                 {
-                  
-                        string StackTrace = ex.StackTrace;
-                    
                 }
             }
 
@@ -197,7 +191,7 @@ namespace KoreanText
             {
                 if (border.Child is TextBlock)
                 {
-                    GeneralTransform gt = border.TransformToVisual(grid as UIElement);
+                    GeneralTransform gt = border.TransformToVisual(grid);
                     Point relativePoint = gt.Transform(new Point(0, 0));
                     // Rectangles are in the grid's coordinate space and are rebuilt on every
                     // layout switch and size change. The -1 timestamp marks a key as not currently
@@ -206,7 +200,7 @@ namespace KoreanText
                 }
                 else if (border.Child is Image)
                 {
-                    GeneralTransform gt = border.TransformToVisual(grid as UIElement);
+                    GeneralTransform gt = border.TransformToVisual(grid);
                     Point relativePoint = gt.Transform(new Point(0, 0));
                     PairedList.Add(new Pair(new Rect(relativePoint.X, relativePoint.Y, border.ActualWidth, border.ActualHeight), border.Child as Image, -1));
                 }
@@ -347,8 +341,8 @@ namespace KoreanText
                                     {
                                         SetOverlayVisibility(item, true, IsIgrnoredCharacter(fElement.Tag as string));
                                     }
-                                    if ((((fElement as TextBlock).Tag as string).Contains("From"))
-                                        || (fElement as TextBlock).Tag as string == " " || (fElement as TextBlock).Tag as string == "space")
+                                    if (((fElement.Tag as string).Contains("From"))
+                                        || fElement.Tag as string == " " || fElement.Tag as string == "space")
                                     {
 
                                         OverlayCanvas.Visibility = Visibility.Collapsed;
@@ -400,8 +394,8 @@ namespace KoreanText
                                         {
                                             SetOverlayVisibility(item, true, IsIgrnoredCharacter(fElement.Tag as string));
                                         }
-                                        if ((((fElement as TextBlock).Tag as string).Contains("From"))
-                                            || (fElement as TextBlock).Tag as string == " " || (fElement as TextBlock).Tag as string == "space")
+                                        if (((fElement.Tag as string).Contains("From"))
+                                            || fElement.Tag as string == " " || fElement.Tag as string == "space")
                                         {
 
                                             OverlayCanvas.Visibility = Visibility.Collapsed;
@@ -508,8 +502,8 @@ namespace KoreanText
                                         {
                                             SetOverlayVisibility(item, true, IsIgrnoredCharacter(fElement.Tag as string));
                                         }
-                                        if ((((fElement as TextBlock).Tag as string).Contains("From"))
-                                            || (fElement as TextBlock).Tag as string == " " || (fElement as TextBlock).Tag as string == "space")
+                                        if (((fElement.Tag as string).Contains("From"))
+                                            || fElement.Tag as string == " " || fElement.Tag as string == "space")
                                         {
 
                                             OverlayCanvas.Visibility = Visibility.Collapsed;
@@ -548,19 +542,15 @@ namespace KoreanText
                 }
 
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                
-                    string StackTrace = ex.StackTrace;
-              
             }
             
         }
 
         void KeyControl_TouchMouseUp(object sender, string key)
         {
-            string pressedKey = key;
-            EnteredCharacter = pressedKey;
+            EnteredCharacter = key;
             OverlayCanvas.Visibility = Visibility.Collapsed;
             // Keys tagged "Ignore" produce no text and no layout change.
             if (EnteredCharacter == "Ignore")
