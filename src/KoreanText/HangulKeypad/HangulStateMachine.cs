@@ -377,11 +377,11 @@ namespace KoreanText.HangulKeypad
 
         private bool CanCombineConsonant(ushort ch1, ushort ch2, out ushort combined)
         {
-            foreach (ushort[] @this in consonant_combination)
+            foreach (ushort[] combination in consonant_combination)
             {
-                if (@this[0] == ch1 && @this[1] == ch2)
+                if (combination[0] == ch1 && combination[1] == ch2)
                 {
-                    combined = @this[2];
+                    combined = combination[2];
                     return true;
                 }
             }
@@ -391,11 +391,11 @@ namespace KoreanText.HangulKeypad
 
         private bool CanCombineVowel(ushort ch1, ushort ch2, out ushort combined)
         {
-            foreach (ushort[] @this in vowel_combination)
+            foreach (ushort[] combination in vowel_combination)
             {
-                if (@this[0] == ch1 && @this[1] == ch2)
+                if (combination[0] == ch1 && combination[1] == ch2)
                 {
-                    combined = @this[2];
+                    combined = combination[2];
                     return true;
                 }
             }
@@ -405,12 +405,12 @@ namespace KoreanText.HangulKeypad
 
         private ushort BreakCombinedConsonant(ushort final, out ushort next_initial)
         {
-            foreach (ushort[] @this in consonant_combination)
+            foreach (ushort[] combination in consonant_combination)
             {
-                if (final == @this[2])
+                if (final == combination[2])
                 {
-                    next_initial = @this[1];
-                    return @this[0];
+                    next_initial = combination[1];
+                    return combination[0];
                 }
             }
             // Only reached from state 8, where final always comes from the combination table, so a
