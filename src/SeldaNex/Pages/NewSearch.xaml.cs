@@ -89,7 +89,7 @@ namespace SeldaNex.Pages
             {
                 // Keyboard output overrides any restored keyword, because it is newer than what
                 // was saved on deactivation.
-                Keyword.Text = InputManager.Instance.StringBuffer.ToString();
+                Keyword.Text = InputManager.Instance.StringBuffer;
             }
 
             // Resetting to None lets OpenKeyboard open the keyboard again; without it every later
