@@ -217,11 +217,11 @@ namespace KoreanText
         /// Both the Border and the TextBlock styles change, so the accent background and the white
         /// text stay in step. Image keys change only their Border.
         /// </summary>
-        void SetHoverVisibility(Pair pair, bool Visibility)
+        void SetHoverVisibility(Pair pair, bool IsVisible)
         {
             if (pair.frameworkElement.Parent is Border)
             {
-                if (Visibility)
+                if (IsVisible)
                 {
                     (pair.frameworkElement.Parent as Border).Style = OnBorderStyle;
                     if (pair.frameworkElement is TextBlock)
@@ -242,7 +242,7 @@ namespace KoreanText
             }
         }
 
-        void SetOverlayVisibility(Pair pair, bool Visibility, bool Ignore = false, double VerticalMargin = 0)
+        void SetOverlayVisibility(Pair pair, bool IsVisible, bool Ignore = false, double HorizontalMargin = 0)
         {
          
             // The key preview is shown only on grids whose name contains "QWERTY". The easy layout
@@ -256,15 +256,15 @@ namespace KoreanText
             {
                 // Image keys and hide requests collapse the preview. Ignored tags leave it as it
                 // is.
-                if (Visibility && pair.frameworkElement is TextBlock)
+                if (IsVisible && pair.frameworkElement is TextBlock)
                 {
                     OverlayTextBlock.Text = (pair.frameworkElement as TextBlock).Text;
 
                     // The preview is centred on the key's top-left corner, offset by half the key
-                    // size. Despite its name, VerticalMargin is added to X. Example: a key at
-                    // X=100 that is 40 wide, with margin 0, gives Left = 100 - 20 + 0 = 80 plus
+                    // size, and HorizontalMargin shifts it along X. Example: a key at X=100 that
+                    // is 40 wide, with margin 0, gives Left = 100 - 20 + 0 = 80 plus
                     // OverlayMargin.X.
-                    Canvas.SetLeft(OverlayCanvas, pair.rect.X - pair.rect.Width / 2 + VerticalMargin + OverlayMargin.X);
+                    Canvas.SetLeft(OverlayCanvas, pair.rect.X - pair.rect.Width / 2 + HorizontalMargin + OverlayMargin.X);
                     Canvas.SetTop(OverlayCanvas, pair.rect.Y - pair.rect.Height / 2 + OverlayMargin.Y);
 
                     OverlayCanvas.Visibility = System.Windows.Visibility.Visible;
