@@ -104,14 +104,14 @@ namespace SeldaNex.Pages
                 App.PageSavedData = new Dictionary<App.CurrentPage, Dictionary<string, string>>();
 
             // The cursor mark U+0591 is removed so it is never saved as part of the text.
-            Dictionary<string, string> __data = new Dictionary<string, string>()
+            Dictionary<string, string> keyboardData = new Dictionary<string, string>()
             {
                 { "InputTextBox", InputTextBox.Text.Replace("\u0591", string.Empty) },
                 { "InitialString", Hangul_Keyboard.InitialString },
             };
 
             // 현재 페이지 정보 저장
-            App.PageSavedData[App.CurrentPage.Keyboard] = __data;
+            App.PageSavedData[App.CurrentPage.Keyboard] = keyboardData;
 
             if (settings.Contains("PageSavedData") == false)
             {

@@ -44,13 +44,13 @@ namespace SeldaNex.Pages
             if (App.PageSavedData == null)
                 App.PageSavedData = new Dictionary<App.CurrentPage, Dictionary<string, string>>();
 
-            Dictionary<string, string> __data = new Dictionary<string, string>()
+            Dictionary<string, string> searchData = new Dictionary<string, string>()
             {
                 { "Keyword", Keyword.Text},
             };
 
             // 현재 페이지 정보 저장
-            App.PageSavedData[App.CurrentPage.Search] = __data;
+            App.PageSavedData[App.CurrentPage.Search] = searchData;
 
             // Add throws if the key already exists, so an existing entry is replaced through the
             // indexer instead.
